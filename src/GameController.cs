@@ -1039,9 +1039,7 @@ public class GameController : MonoBehaviour {
             bestScoreResultScreen.text = scoreManager.GetBestScore().ToString();
         }
 
-        // The result score is shown as 0 here. Presumably it is filled in elsewhere from
-        // scoreManager.
-        scoreResultScreen.text = 0 + string.Empty;
+        scoreResultScreen.text = scoreManager.score + string.Empty;
 
         uiAnimator.SetTrigger("RESULT");
         touchEnabled = false;
