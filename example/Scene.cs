@@ -255,8 +255,8 @@ public class Scene
         else if (words[0] == "hit" && words.Length == 2)
         {
             GameObject target = Find(words[1]);
-            if (target == null)
-                return new List<string> { "no such object: " + words[1] };
+            if (target == null || !target.activeInHierarchy)
+                return new List<string> { "nothing to hit on screen: " + words[1] };
             Collider2D collider = target.GetComponent<Collider2D>();
             if (collider.isTrigger)
                 ball.gameObject.SendMessage("OnTriggerEnter2D", collider);
@@ -304,7 +304,7 @@ public class Scene
             else if (component is SpriteRenderer renderer)
                 parts.Add(renderer.sprite?.name);
             else if (component is Image image)
-                parts.Add(image.sprite?.name + (image.fillAmount < 1 ? " " + image.fillAmount.ToString("P0", CultureInfo.InvariantCulture) : ""));
+                parts.Add(image.sprite?.name + (image.fillAmount < 1 ? " " + Math.Round(image.fillAmount * 100) + "%" : ""));
             else if (component is Button button && !button.interactable)
                 parts.Add("off");
             else if (component is HorizontalScrollSnap snap)

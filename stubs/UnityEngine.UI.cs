@@ -13,7 +13,9 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public Color color = new Color(1, 1, 1);
-        public float fillAmount = 1;
+        private float fill = 1;
+
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 
     public class Button : Component
