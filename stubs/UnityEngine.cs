@@ -225,7 +225,7 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => SetString(key, value.ToString());
 
-        public static int GetInt(string key, int defaultValue = 0) => HasKey(key) ? int.Parse(GetString(key)) : defaultValue;
+        public static int GetInt(string key) => HasKey(key) ? int.Parse(GetString(key)) : 0;
 
         public static void DeleteAll()
         {
