@@ -849,13 +849,12 @@ public class GameController : MonoBehaviour {
             leftBasketAnimator.SetTrigger("OUT");
             rightBasketAnimator.SetTrigger("IN");
 
-            // The new height is picked before CheckRules runs, but the high-shot line uses the
-            // updated basketOnY. The last shot is therefore judged against the next basket's
-            // height.
+            // basketOnY is taken before the new height is picked, so CheckRules judges the last
+            // shot against the basket it went into.
+            basketOnY = Vector3.Distance(new Vector3(0, actualBasketY, 0), new Vector3(0, ground.transform.position.y, 0)) + ground.transform.position.y;
+
             actualBasketY = GetBasketY();
             rightBasket.transform.position = new Vector2(rightBasket.transform.position.x, actualBasketY);
-
-            basketOnY = Vector3.Distance(new Vector3(0, actualBasketY, 0), new Vector3(0, ground.transform.position.y, 0)) + ground.transform.position.y;
 
             SpawnCoin();
         }
@@ -865,10 +864,10 @@ public class GameController : MonoBehaviour {
             rightBasketAnimator.SetTrigger("OUT");
             leftBasketAnimator.SetTrigger("IN");
 
+            basketOnY = Vector3.Distance(new Vector3(0, actualBasketY, 0), new Vector3(0, ground.transform.position.y, 0)) + ground.transform.position.y;
+
             actualBasketY = GetBasketY();
             leftBasket.transform.position = new Vector2(leftBasket.transform.position.x, actualBasketY);
-
-            basketOnY = Vector3.Distance(new Vector3(0, actualBasketY, 0), new Vector3(0, ground.transform.position.y, 0)) + ground.transform.position.y;
 
             SpawnCoin();
         }
@@ -876,6 +875,7 @@ public class GameController : MonoBehaviour {
         SetBasketShadowScale();
 
         // RULEZ 
+        bool buzzerBeater = timeOutMode && !timeMode;
         CheckRules();
 
         if (specialShot)
@@ -936,6 +936,12 @@ public class GameController : MonoBehaviour {
         {
             timerActualMaxTime = (timerMaxTime * 0.35f);
             timerActualTime = timerActualMaxTime;
+        }
+
+        // A buzzer beater keeps the full 7 s that CheckRules gave it.
+        if (buzzerBeater)
+        {
+            timerActualTime = timerMaxTime;
         }
 
         timerPulsing = false;
@@ -1251,8 +1257,9 @@ public class GameController : MonoBehaviour {
     public void ResumeGame() {
         menuIdx = IN_GAME;
 
-        // A pulsing timer has its pulse animation restored rather than the plain in-game UI.
-        if (timerPulsing)
+        // A pulsing timer has its pulse animation restored rather than the plain in-game UI. The
+        // pulse ends at time-out.
+        if (timerPulsing && !timeOutMode)
         {
             uiAnimator.SetTrigger("BACK_TO_PULSE");
         }
@@ -1261,11 +1268,11 @@ public class GameController : MonoBehaviour {
             uiAnimator.SetTrigger("CONTINUE");
         }
 
-        Time.timeScale = 1;
+        Time.timeScale = timeOutMode ? 0.5f : 1;
 
         // If a coroutine was stopped by pause this restarts it. Countdown reads the remaining time
-        // from fields, so no time is lost.
-        if (!firstShot)
+        // from fields, so no time is lost. After time-out the buzzer slow-motion goes on instead.
+        if (!firstShot && !timeOutMode)
         {
             StartCoroutine(Countdown());
         }
