@@ -86,12 +86,12 @@ public class CourtShopController : MonoBehaviour {
     public int GetBoughtCourts()
     {
         LoadBoughtCourts();
-        int i = 0;
+        int boughtCount = 0;
 
         for (int j = 0; j < boughtCourts.Length; j++)
             if (boughtCourts[j] == 1)
-                i += 1;
-        return i;
+                boughtCount += 1;
+        return boughtCount;
     }
 
     public void OnButtonPress()
@@ -130,7 +130,7 @@ public class CourtShopController : MonoBehaviour {
     //POSITION RELATED-------------------------------------------------
 
     //ON POSITION CHANGE SO FOR ON ARROW POSITIONING
-    public void OnIndexChange(int courtIdx, int prevBallIdx)
+    public void OnIndexChange(int courtIdx, int prevCourtIdx)
     {
         SetButtonsByIndex(courtIdx);
 

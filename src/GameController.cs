@@ -223,8 +223,8 @@ public class GameController : MonoBehaviour {
         // Screen height over width; the background x-scale is divided by it so a taller screen
         // gets a narrower background. At 16:9 portrait (1920/1080 = 1.778) the x-scale becomes
         // 1.8939 / 1.778 ≈ 1.065.
-        float diff = (float)Screen.height / (float)Screen.width;
-        background.transform.localScale = new Vector3(bgOnScreenY / diff, background.transform.localScale.y, 0f);
+        float screenRatio = (float)Screen.height / (float)Screen.width;
+        background.transform.localScale = new Vector3(bgOnScreenY / screenRatio, background.transform.localScale.y, 0f);
         SetTimeMode();
     }
 
@@ -713,8 +713,8 @@ public class GameController : MonoBehaviour {
 
                 // The long hand makes one full turn backwards over the period and the short hand
                 // half a turn. At 30 s left, h1 is at -180° and h2 at -90°.
-                float test = 1 - fillValue;
-                clockZRotationH1 = 360 * -test;
+                float elapsedFraction = 1 - fillValue;
+                clockZRotationH1 = 360 * -elapsedFraction;
                 clockZRotationH2 = clockZRotationH1 / 2;
 
                 h1.transform.eulerAngles = new Vector3(0, 0, clockZRotationH1);
@@ -768,8 +768,8 @@ public class GameController : MonoBehaviour {
                     }
                 }
 
-                float test = 1 - fillValue;
-                clockZRotationH1 = 360 * -test;
+                float elapsedFraction = 1 - fillValue;
+                clockZRotationH1 = 360 * -elapsedFraction;
                 clockZRotationH2 = clockZRotationH1 / 2;
 
                 h1.transform.eulerAngles = new Vector3(0, 0, clockZRotationH1);
@@ -795,12 +795,12 @@ public class GameController : MonoBehaviour {
         if (isMovingLeft) {
             // Shadow scale is the basket's distance from 6 × maxBasketY divided by the full span.
             // Lower baskets are farther from that point and so get larger shadows.
-            float p = Vector3.Distance(new Vector3(0, leftBasket.transform.position.y, 0), new Vector3(0, maxBasketY * 6, 0));
-            float newScale = p / basketMinMaxYDistance;
+            float distance = Vector3.Distance(new Vector3(0, leftBasket.transform.position.y, 0), new Vector3(0, maxBasketY * 6, 0));
+            float newScale = distance / basketMinMaxYDistance;
             leftShadow.transform.localScale = Vector3.one * newScale;
         } else {
-            float p = Vector3.Distance(new Vector3(0, rightBasket.transform.position.y, 0), new Vector3(0, maxBasketY * 6, 0));
-            float newScale = p / basketMinMaxYDistance;
+            float distance = Vector3.Distance(new Vector3(0, rightBasket.transform.position.y, 0), new Vector3(0, maxBasketY * 6, 0));
+            float newScale = distance / basketMinMaxYDistance;
             rightShadow.transform.localScale = Vector3.one * newScale;
         }
     }
