@@ -223,7 +223,7 @@ public class GameController : MonoBehaviour {
         // Screen height over width; the background x-scale is divided by it so a taller screen
         // gets a narrower background. At 16:9 portrait (1920/1080 = 1.778) the x-scale becomes
         // 1.8939 / 1.778 ≈ 1.065.
-        float screenRatio = (float)Screen.height / (float)Screen.width;
+        float screenRatio = (float)Screen.height / Screen.width;
         background.transform.localScale = new Vector3(bgOnScreenY / screenRatio, background.transform.localScale.y, 0f);
         SetTimeMode();
     }
@@ -257,8 +257,8 @@ public class GameController : MonoBehaviour {
 
         // Baskets spawn between three ground-heights below the top of the camera and 2.5
         // ground-heights above the ground itself.
-        maxBasketY = mainCameraTop - (ground.GetComponent<BoxCollider2D>()).bounds.size.y * 3;
-        minBasketY = ground.transform.position.y + (ground.GetComponent<BoxCollider2D>()).bounds.size.y * 2.5f;
+        maxBasketY = mainCameraTop - ground.GetComponent<BoxCollider2D>().bounds.size.y * 3;
+        minBasketY = ground.transform.position.y + ground.GetComponent<BoxCollider2D>().bounds.size.y * 2.5f;
         // The span runs to six times maxBasketY, not maxBasketY. It is used both as the shadow
         // scale denominator and in the tap ceiling in ScreenTouched, so changing it affects both.
         basketMinMaxYDistance = Vector3.Distance(new Vector3(0, minBasketY, 0), new Vector3(0, maxBasketY * 6, 0));
@@ -685,7 +685,7 @@ public class GameController : MonoBehaviour {
         {
             while (actualTimeModeTime > 0 && menuIdx == IN_GAME)
             {
-                actualTimeModeTime -= (Time.deltaTime);
+                actualTimeModeTime -= Time.deltaTime;
                 if (actualTimeModeTime < 0)
                 { 
                     actualTimeModeTime = 0;
@@ -741,7 +741,7 @@ public class GameController : MonoBehaviour {
         {
             while (timerActualTime > 0 && menuIdx == IN_GAME)
             {
-                timerActualTime -= (Time.deltaTime);
+                timerActualTime -= Time.deltaTime;
 
                 // The fill is relative to the current shortened max, so the bar starts full after
                 // every basket.
@@ -934,7 +934,7 @@ public class GameController : MonoBehaviour {
         // reached after about 43 baskets.
         if (timerActualMaxTime < timerMaxTime * 0.35f)
         {
-            timerActualMaxTime = (timerMaxTime * 0.35f);
+            timerActualMaxTime = timerMaxTime * 0.35f;
             timerActualTime = timerActualMaxTime;
         }
 
@@ -971,8 +971,7 @@ public class GameController : MonoBehaviour {
     private float GetBasketY() {
         // The arguments are (max, min). Unity's float Range returns a value between them in either
         // order.
-        float actualBasketY = UnityEngine.Random.Range(maxBasketY, minBasketY);
-        return actualBasketY;
+        return UnityEngine.Random.Range(maxBasketY, minBasketY);
     }
 
     IEnumerator WaitForMainMenuAnimation() {
@@ -1013,13 +1012,13 @@ public class GameController : MonoBehaviour {
         {
             if (isMovingLeft)
             {
-                leftCoin.transform.position = (Vector2)leftCoinSpawner.GetCoinPosition();
+                leftCoin.transform.position = leftCoinSpawner.GetCoinPosition();
                 leftCoin.SetActive(true);
                 leftCoinAnimator.SetTrigger("PLACE");
             }
             else
             {
-                rightCoin.transform.position = (Vector2)rightCoinSpawner.GetCoinPosition();
+                rightCoin.transform.position = rightCoinSpawner.GetCoinPosition();
                 rightCoin.SetActive(true);
                 rightCoinAnimator.SetTrigger("PLACE");
             }
@@ -1045,7 +1044,7 @@ public class GameController : MonoBehaviour {
             bestScoreResultScreen.text = scoreManager.GetBestScore().ToString();
         }
 
-        scoreResultScreen.text = scoreManager.score + string.Empty;
+        scoreResultScreen.text = scoreManager.score.ToString();
 
         uiAnimator.SetTrigger("RESULT");
         touchEnabled = false;
