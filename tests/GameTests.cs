@@ -30,8 +30,6 @@ public class GameTests
     private List<string> Basket(params string[] contacts) =>
         Play(new[] { "ScreenTouched" }.Concat(contacts.Select(c => "hit " + c)).Append("hit net").ToArray());
 
-    // JOBS -----------------------------------------------------------
-
     [Fact]
     public void LaunchLaysOutTheCourtAndShowsTheMainMenu()
     {
